@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public partial class DeadTime_03 : MonoBehaviour
+{
+    public DeadTime_03()
+    {
+    }
+
+    /// <summary>
+    /// Destroy is scheduled once in Awake, so later deadTime changes have no effect.
+    /// </summary>
+    public virtual void Awake() => UnityEngine.Object.Destroy(this.gameObject, this.deadTime);
+
+    public virtual void Main()
+    {
+    }
+}
