@@ -4,6 +4,9 @@ using UnityEngine;
 [Serializable]
 public partial class DeadTime_03 : MonoBehaviour
 {
+    // Seconds until the effect removes itself
+    public float deadTime;
+
     public DeadTime_03()
     {
     }
