@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public float mass = 1;
         public Vector3 velocity;
-        public bool useGravity = true;
         public bool isSleeping = true;
 
         public void AddForce(Vector3 force)
@@ -50,7 +49,7 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 size = Vector3.one;
+        public Vector3 size = new Vector3(1, 1, 1);
 
         internal override Vector3 ClosestPoint(Vector3 p)
         {
@@ -88,7 +87,7 @@ namespace UnityEngine
             foreach (Rigidbody body in Engine.Components().OfType<Rigidbody>().Where(r => !r.isSleeping))
             {
                 Vector3 before = body.transform.position;
-                if (body.useGravity) body.velocity += gravity * Engine.step;
+                body.velocity += gravity * Engine.step;
                 body.transform.position = before + body.velocity * Engine.step;
                 Collider a = body.GetComponent<Collider>();
                 bool stopped = false;

@@ -153,8 +153,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward => Vector3.forward;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         // Setting the parent keeps the world position, as in Unity.
         public Transform parent
