@@ -93,7 +93,8 @@ namespace UnityEngine
                 bool stopped = false;
                 foreach (Collider b in colliders.Where(b => a != null && b.gameObject != a.gameObject && Overlap(a, b)))
                 {
-                    bool entered = !touching.Contains((a, b)) && now.Add((a, b));
+                    bool entered = !touching.Contains((a, b)) && !now.Contains((a, b));
+                    now.Add((a, b));
                     now.Add((b, a));
                     if (!entered) continue;
                     if (a.isTrigger || b.isTrigger)
