@@ -187,7 +187,11 @@ public static class Host
                 Part(map, "enemyBuilding", 24 - x, height, typeof(Enemy));
             }
             Part(map, "Floor", 12, 0.5f).GetComponent<BoxCollider>().size = new Vector3(14, 0.5f, 6);
-            for (int i = -1; i <= 1; i++) Part(map, "breakable", 12 + 4 * i + k - 2, 1.5f, typeof(Rigidbody), typeof(breakables)).At(12 + 4 * i + k - 2, 3.5f + (i + k) % 2);
+            for (int i = -1; i <= 1; i++)
+            {
+                GameObject breakable = Part(map, "breakable", 12 + 4 * i + k - 2, 1.5f, typeof(Rigidbody), typeof(breakables));
+                breakable.transform.position += Vector3.up * (2.75f + (i + k) % 2);
+            }
         }
     }
 
