@@ -55,6 +55,8 @@ namespace UnityEngine
     {
         public string tag = "Untagged";
         public Transform transform;
+        // An inactive object and its children are neither found nor sent messages, as in Unity.
+        internal bool activeSelf = true;
         internal List<Component> components = new List<Component>();
 
         public GameObject gameObject => this;
@@ -66,6 +68,8 @@ namespace UnityEngine
             Engine.roots.Add(this);
             foreach (Type t in components.Where(t => t != typeof(RectTransform))) AddComponent(t);
         }
+
+        public void SetActive(bool value) => activeSelf = value;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -87,7 +91,8 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        // As in Unity, a destroyed object can't be asked for its components.
+        public T GetComponent<T>() => destroyed ? throw new MissingReferenceException("The object of type 'GameObject' has been destroyed") : components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         internal GameObject Copy(Dictionary<Object, Object> map)
@@ -109,6 +114,11 @@ namespace UnityEngine
         public static GameObject Find(string name) => Engine.Objects().FirstOrDefault(g => g.name == name);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.Objects().FirstOrDefault(g => g.tag == tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Objects().Where(g => g.tag == tag).ToArray();
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Component : Object
@@ -184,12 +194,16 @@ namespace UnityEngine
 
     /// <summary>
     /// The engine's frame loop. The host calls Frame once a frame: Start for new components,
-    /// FixedUpdate, one physics step, Update, then the due Destroys and a pending LoadLevel.
+    /// FixedUpdate and a physics step for each 0.02 s that is due, Update, then the due Destroys and a
+    /// pending LoadLevel.
     /// </summary>
     public static class Engine
     {
         public const float step = 0.02f;
-        public static float time;
+        public static float time, fixedTime;
+        // A frame lasts one physics step unless set otherwise; as in Unity, a frame may then run none
+        // or several.
+        public static float frameTime = step;
         // Builds the named scene; set by the host.
         public static Action<string> sceneBuilder;
 
@@ -199,8 +213,9 @@ namespace UnityEngine
         internal static string pendingLevel;
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
-        public static IEnumerable<GameObject> Objects() => roots.ToList().SelectMany(Tree).Where(g => !g.destroyed);
+        public static IEnumerable<GameObject> Objects() => roots.ToList().SelectMany(Tree).Where(g => !g.destroyed && Active(g));
         static IEnumerable<GameObject> Tree(GameObject g) => new[] { g }.Concat(g.transform.children.ToList().SelectMany(c => Tree(c.gameObject)));
+        static bool Active(GameObject g) => g.activeSelf && (g.transform.parent is null || Active(g.transform.parent.gameObject));
         public static List<Component> Components() => Objects().SelectMany(g => g.components).ToList();
 
         internal static bool InScene(GameObject g)
@@ -246,10 +261,13 @@ namespace UnityEngine
             List<Component> fresh;
             while ((fresh = Components().Where(c => !c.started).ToList()).Count > 0)
                 foreach (Component c in fresh) { c.started = true; Send(c, "Start"); }
-            foreach (Component c in Components()) Send(c, "FixedUpdate");
-            Physics.Step();
+            for (; fixedTime <= time + 0.001f; fixedTime += step)
+            {
+                foreach (Component c in Components()) Send(c, "FixedUpdate");
+                Physics.Step();
+            }
             foreach (Component c in Components()) Send(c, "Update");
-            time += step;
+            time += frameTime;
             Input.EndFrame();
             EndOfFrame();
         }
@@ -279,7 +297,8 @@ namespace UnityEngine
             destroys.Clear();
             kept.Clear();
             pendingLevel = null;
-            time = 0;
+            time = fixedTime = 0;
+            frameTime = step;
             Application.isQuitting = false;
             Physics.Reset();
             Input.Reset();

@@ -131,6 +131,12 @@ public class JobTests : Play
 
         Do("click FireMissile");
         Assert.False(manager.fireBall);
+
+        // Player A fires again while player B's ball is still in the air.
+        Until(() => ball == null);
+        Do("rpc LevelManager SwitchTurn", "rpc enemyBall Fire 36 9 32", "rpc ground whoseTurn", "frames 1");
+        Shoot(-2, 8);
+        Assert.Equal(1, manager.turn);
     }
 
     [Fact]
@@ -283,7 +289,8 @@ public class JobTests : Play
         Assert.True(coin == null);
         Assert.InRange(manager.playerSkillAvailable, 1, 3);
 
-        Do("frames 300");
+        // Player 2 fires while player 1's ball is still in the air.
+        Assert.True(first != null);
         GameObject second = Find("enemyBall");
         Shoot(26, 8);
         Assert.Equal(0, manager.turn);
@@ -324,6 +331,13 @@ public class JobTests : Play
         Assert.Equal(new Vector3(-2, 1, 32).ToString(), line.GetPosition(1).ToString());
         Do("release 0", "frames 1");
         Assert.Equal(2 * 100 * Engine.step, ball.GetComponent<Rigidbody>().velocity.x, 4);
+
+        // A release in a frame that runs no physics step still pushes.
+        Engine.frameTime = Engine.step / 2;
+        Do("press 0", "frames 1");
+        float before = ball.GetComponent<Rigidbody>().velocity.x;
+        Do("release 0", "frames 1");
+        Assert.True(ball.GetComponent<Rigidbody>().velocity.x > before);
     }
 
     [Fact]

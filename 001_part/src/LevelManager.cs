@@ -338,7 +338,7 @@ public class LevelManager : MonoBehaviour
         if (hasGameStarted())
         {
             // This runs once per round. It finds both canons, gives the first turn to the player
-            // canon, and removes the "waiting" label.
+            // canon, and hides the "waiting" label.
             if (turn < 0)
             {
                 playerCanon = GameObject.FindGameObjectWithTag("playerCanon").GetComponent<CanonBase>();
@@ -346,7 +346,7 @@ public class LevelManager : MonoBehaviour
                 turn = 0;
                 playerCanon.myTurn = true;
                 getReadyGO.GetComponent<Text>().text = "Ready !";
-                Destroy(getReadyGO);
+                getReadyGO.SetActive(false);
             }
 
             // A dropped Photon connection is detected here by polling each frame.

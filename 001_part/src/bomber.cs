@@ -141,9 +141,9 @@ public class bomber : MonoBehaviour
 			{ // master client
 
 
-				levelManager.fireBall = false;
 				if (this.tag == "playerBall" || this.tag == "playerFiredBall")
 				{
+					levelManager.fireBall = false;
 
 					flight.Play();
 					levelManager.m_PhotonView.RPC("SwitchTurn", PhotonTargets.All, string.Empty);
@@ -342,7 +342,7 @@ public class bomber : MonoBehaviour
 
 
 			// Only these tags are destroyed on hitting the floor; other balls stay after the push.
-			if (gameObject.tag.ToLower() == "firedball" || gameObject.tag.ToLower() == "enemyball" || gameObject.tag.ToLower() == ("playerball") || gameObject.tag.ToLower() == ("ball"))
+			if (gameObject.tag.ToLower() == "firedball" || gameObject.tag.ToLower() == "enemyball" || gameObject.tag.ToLower() == ("playerball") || gameObject.tag.ToLower() == ("ball") || gameObject.tag.ToLower() == ("playerfiredball") || gameObject.tag.ToLower() == ("enemyfiredball"))
 			{
 
 				Destroy(Instantiate(Resources.Load("explosion", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y - 2f, transform.position.z + 1), Quaternion.identity), 2f);

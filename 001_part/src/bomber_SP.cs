@@ -123,6 +123,7 @@ public class bomber_SP : MonoBehaviour {
 		if(levelManager.fireBall) {
 			if(levelManager.turn == 0) { //Player 1
 				if(this.tag == "playerBall" || this.tag == "playerFiredBall") {
+					levelManager.fireBall = false;
 					flight.Play();
 					// The turn switches before Fire runs, so inside Fire the turn already names
 					// the other side.
@@ -134,6 +135,7 @@ public class bomber_SP : MonoBehaviour {
 				}
 			} else if(levelManager.turn == 1) {
 				if(this.tag == "enemyBall" || this.tag == "enemyFiredBall") {
+					levelManager.fireBall = false;
 					flight.Play();
 					levelManager.SwitchTurn();
 					Fire(targetPosition);
@@ -141,9 +143,6 @@ public class bomber_SP : MonoBehaviour {
 					GameObject.FindGameObjectWithTag("GameController").GetComponent<CheckCollisionSP>().whoseTurn();
 				}
 			}
-			// Cleared even when this ball's tag did not match, so a request is consumed at most
-			// once.
-			levelManager.fireBall = false;
 		}
 	}
 	public void RenderLine(Vector3 start, Vector3 end) {
@@ -273,7 +272,7 @@ public class bomber_SP : MonoBehaviour {
 				}
 			}
 			// Only these tags explode and remove the ball on floor contact.
-			if(gameObject.tag.ToLower() == "firedball" || gameObject.tag.ToLower() == "enemyball" || gameObject.tag.ToLower() == "playerball" || gameObject.tag.ToLower() == "ball") {
+			if(gameObject.tag.ToLower() == "firedball" || gameObject.tag.ToLower() == "enemyball" || gameObject.tag.ToLower() == "playerball" || gameObject.tag.ToLower() == "ball" || gameObject.tag.ToLower() == "playerfiredball" || gameObject.tag.ToLower() == "enemyfiredball") {
 				// The explosion effect removes itself after 2 seconds.
 				Destroy(Instantiate(Resources.Load("explosion", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity), 2.0f);
 				Destroy(gameObject, 0);

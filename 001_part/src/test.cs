@@ -18,7 +18,7 @@ public class test : MonoBehaviour {
 		rb = gameObject.GetComponent<Rigidbody>();
 	}
 
-	void FixedUpdate() {
+	void Update() {
 		Vector3 pos = this.gameObject.transform.position;
 		lineRenderer = GetComponent<LineRenderer>();
 		Vector3 curPos = GetMouseAtObjectDepth();
