@@ -879,7 +879,7 @@ public class LevelManager : MonoBehaviour
         // No new coin is spawned while four or more objects tagged "skills" exist.
         if (GameObject.FindGameObjectsWithTag("skills").Length < 4)
         {
-            GameObject go = Instantiate(Resources.Load("GoldCoin_N", typeof(GameObject)), origin, Quaternion.identity) as GameObject;
+            Instantiate(Resources.Load("GoldCoin_N", typeof(GameObject)), origin, Quaternion.identity);
         }
     }
 

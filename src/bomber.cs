@@ -54,8 +54,6 @@ public class bomber : MonoBehaviour
 
 		if (levelManager.hasGameStarted())
 		{
-			LineRenderer BoundingBox = this.GetComponent<LineRenderer>();
-
 			// Middle click clears the kicked-off flag, which allows aiming again.
 			if (Input.GetMouseButton((int)middleClick))
 			{
@@ -359,8 +357,7 @@ public class bomber : MonoBehaviour
 
 			levelManager.UpdateScore(1);
 
-			Enemy b = collider.gameObject.GetComponent<Enemy>();
-			b.Destroy();
+			collider.gameObject.GetComponent<Enemy>().Destroy();
 			Destroy(gameObject, 0f);
 			levelManager.PlaySound(3);
 		}
@@ -382,8 +379,7 @@ public class bomber : MonoBehaviour
 			Instantiate(Resources.Load("RedDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y - 2f, transform.position.z + 1f), Quaternion.identity);
 
 			levelManager.UpdateScore(0);
-			Enemy a = collider.gameObject.GetComponent<Enemy>();
-			a.Destroy();
+			collider.gameObject.GetComponent<Enemy>().Destroy();
 
 			Destroy(gameObject, 0f);
 			levelManager.PlaySound(3);

@@ -63,8 +63,6 @@ public class bomber_SP : MonoBehaviour {
 		}
 
 		if(levelManager.hasGameStarted()) {
-			LineRenderer ropeLine = GetComponent<LineRenderer>();
-
 			// The middle button re-arms a ball that has already been launched, so it can be aimed
 			// again.
 			if(Input.GetMouseButton((int)middleClick)) {
@@ -254,7 +252,7 @@ public class bomber_SP : MonoBehaviour {
 	void OnTriggerEnter(Collider collider) {
 		// Collecting a skill also removes the pickup object.
 		if(collider.tag.ToLower() == "skills") {
-			GameObject a = Instantiate(Resources.Load("EffectDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity) as GameObject;
+			Instantiate(Resources.Load("EffectDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity);
 			levelManager.SkillCollected();
 			levelManager.PlaySound(3);
 			Destroy(collider.gameObject);
@@ -279,12 +277,11 @@ public class bomber_SP : MonoBehaviour {
 				levelManager.PlaySound(0);
 			}
 		} else if(collider.gameObject.tag.ToLower() == "enemybuilding") {
-			GameObject a = Instantiate(Resources.Load("BlueDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity) as GameObject;
+			Instantiate(Resources.Load("BlueDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y, transform.position.z), Quaternion.identity);
 			// Hitting an enemy building scores for index 1, while a player building scores for
 			// index 0.
 			levelManager.UpdateScore(1);
-			Enemy e = collider.gameObject.GetComponent<Enemy>();
-			e.Destroy();
+			collider.gameObject.GetComponent<Enemy>().Destroy();
 			Destroy(gameObject, 0);
 			levelManager.PlaySound(3);
 		} else if(collider.gameObject.tag.ToLower() == "breakable") {
@@ -294,10 +291,9 @@ public class bomber_SP : MonoBehaviour {
 			Destroy(collider.gameObject, 0.5f);
 			levelManager.PlaySound(2);
 		} else if(collider.gameObject.tag.ToLower() == "playerbuilding") {
-			GameObject a = Instantiate(Resources.Load("RedDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y - 2, transform.position.z + 1), Quaternion.identity) as GameObject;
+			Instantiate(Resources.Load("RedDead", typeof(GameObject)), new Vector3(transform.position.x, transform.position.y - 2, transform.position.z + 1), Quaternion.identity);
 			levelManager.UpdateScore(0);
-			Enemy e = collider.gameObject.GetComponent<Enemy>();
-			e.Destroy();
+			collider.gameObject.GetComponent<Enemy>().Destroy();
 			Destroy(gameObject, 0);
 			levelManager.PlaySound(3);
 		}
