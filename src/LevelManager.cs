@@ -862,9 +862,9 @@ public class LevelManager : MonoBehaviour
         }
     }
     
-    public void CreateLuckyCoinRPC(float a)
+    public void CreateLuckyCoinRPC(float offset)
     {
-        m_PhotonView.RPC("CreateLuckyCoin", PhotonTargets.All, a);
+        m_PhotonView.RPC("CreateLuckyCoin", PhotonTargets.All, offset);
     }
 
     [PunRPC]

@@ -327,13 +327,12 @@ public class bomber : MonoBehaviour
 		{
 			// Bodies within 5 units are pushed with power 20 and a falloff radius of 10.
 			Collider[] colliders = Physics.OverlapSphere(transform.position, 5f);
-			foreach (Collider aheadCollider in colliders)
+			foreach (Collider nearbyCollider in colliders)
 			{
-				Rigidbody aheadRigidbody = aheadCollider.GetComponent<Rigidbody>();
-				if (aheadRigidbody != null)
+				Rigidbody nearbyRigidbody = nearbyCollider.GetComponent<Rigidbody>();
+				if (nearbyRigidbody != null)
 				{
-					//e is the power of the explosion push.
-					aheadRigidbody.AddExplosionForce(20f, transform.position, 10f);
+					nearbyRigidbody.AddExplosionForce(20f, transform.position, 10f);
 
 				}
 			}

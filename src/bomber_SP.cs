@@ -263,10 +263,10 @@ public class bomber_SP : MonoBehaviour {
 		if(collider.gameObject.tag.ToLower() == "floor" || collider.gameObject.tag.ToLower() == "gamecontroller") {
 			// Pushes every rigidbody within 5 units, using force 20 and a falloff radius of 10.
 			Collider[] colliders = Physics.OverlapSphere(transform.position, 5);
-			foreach(Collider obj in colliders) {
-				Rigidbody rb = obj.GetComponent<Rigidbody>();
-				if(rb != null) {
-					rb.AddExplosionForce(20f, transform.position, 10f);
+			foreach(Collider nearbyCollider in colliders) {
+				Rigidbody nearbyRigidbody = nearbyCollider.GetComponent<Rigidbody>();
+				if(nearbyRigidbody != null) {
+					nearbyRigidbody.AddExplosionForce(20f, transform.position, 10f);
 				}
 			}
 			// Only these tags explode and remove the ball on floor contact.
